@@ -169,10 +169,12 @@ public class Ball : MonoBehaviour
         // the world origin.
         if (_body.position.x == _lastPos.x || _body.position.y == _lastPos.y) {
             velocity = (Vector3.zero - transform.position).normalized * _speed;
+            if (Time.time - _lastStuckTime <.04f) {
+                _body.MovePosition(transform.position + velocity.normalized * 0.5f);  // getting stuck repeatedly means we still seem to be stuck - move us a bit more
+            }
+            _lastStuckTime = Time.time;
         }
-        if (Time.time - _lastStuckTime <.04f) {
-            _body.MovePosition(transform.position + velocity.normalized * 0.5f);  // getting stuck repeatedly means we still seem to be stuck - move us a bit more
-        }
+        _lastPos = _body.position;
         return velocity;
     }
 }
