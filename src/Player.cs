@@ -11,7 +11,7 @@ public class Player : MonoBehaviour
     public GameObject            _prefabHiScore;
     public GameObject            _prefabExtraBall;
     public GameObject            _prefabPunkHit;
-    public enum GameState { AttractMode, NewLevel, PlayingLevel, BonusScreen, GameOver };
+    public enum GameState { InitScreen, NewLevel, PlayingLevel, BonusScreen, GameOver };
     public GameState             _gameState;
     public int                   _level;
     /// <summary>
@@ -101,7 +101,7 @@ public class Player : MonoBehaviour
     private void AttractMode(bool firstRun = false)
     {
         _sound.Music(1.0f);
-        _gameState = GameState.AttractMode;
+        _gameState = GameState.InitScreen;
         _attractLevel = 0;
         // Only the very first run resets the score and queues a demo level. On later runs the
         // previous game's score stays visible.
@@ -218,7 +218,7 @@ public class Player : MonoBehaviour
             Application.Quit();
         }
 
-        if (_gameState == GameState.AttractMode) {
+        if (_gameState == GameState.InitScreen) {
             if (_nextAttractLevel) {
                 // Demo levels cycle 6, 7, 8, then back to 6. Any other value, including the
                 // initial 0, restarts at 6.
@@ -241,7 +241,7 @@ public class Player : MonoBehaviour
                             _nextAttractLevel = true;
                             return;
                         }
-                        _cups.HitCup(body, new Vector3(0.0f, 0.0f));
+                        _cups.HitCup(body, new Vector3(0.0f, 0.0f), 1f);
                     }
                 } else {
                     _attractLevelHitDelay--;
@@ -310,7 +310,7 @@ public class Player : MonoBehaviour
             cup.GetComponent<Cup>()._canSmash = true;
             cup.GetComponent<Rigidbody>().AddExplosionForce(300.0f, collision.GetContact(0).point, 10.0f, 200.0f);
             // Demo mode uses this same collision path, but it awards no score and plays no sound.
-            if (_gameState != GameState.AttractMode) {
+            if (_gameState != GameState.InitScreen) {
                 _sound.Juggle();
                 _score.Add(Score.JuggleCup);
             }

@@ -17,7 +17,7 @@ public class SideWall : MonoBehaviour
         if (collision.collider.name.StartsWith("Cup")) {
             GameObject cup = collision.collider.gameObject;
             if (cup.GetComponent<Cup>()._canSmash) {
-                _cups.RemoveCup(cup);
+                _cups.RemoveCup(cup, true);
             }
         }
     }
