@@ -40,17 +40,24 @@ public abstract class PlayTest
         int frames = 0;
         for (; !done(); frames++) {
             Assert.True(frames < limit, "waited too long");
-            Vector3 at = Ball.position, heading = Ball.velocity;
-            if (keepBall && at.y < -15 && heading.y < 0) {
-                Run("hit Ball, Player, 0 1");
-            } else if (keepBall && at.y > 20 && heading.y > 0) {
-                Run("hit Ball, Ceiling, 0 -1");
-            } else if (keepBall && Math.Abs(at.x) > 33 && at.x * heading.x > 0) {
-                Run($"hit Ball, Side Wall, {-Math.Sign(at.x)} 0");
+            if (keepBall) {
+                Bounce();
             }
             Run("frames 1");
         }
         return frames;
+    }
+
+    void Bounce()
+    {
+        Vector3 at = Ball.position, heading = Ball.velocity;
+        if (at.y < -15 && heading.y < 0) {
+            Run("hit Ball, Player, 0 1");
+        } else if (at.y > 20 && heading.y > 0) {
+            Run("hit Ball, Ceiling, 0 -1");
+        } else if (Math.Abs(at.x) > 33 && at.x * heading.x > 0) {
+            Run($"hit Ball, Side Wall, {-Math.Sign(at.x)} 0");
+        }
     }
 
     protected static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
