@@ -39,9 +39,12 @@ public class Game
                 Input.SetAxis("Mouse X", mouse.x);
                 Input.SetAxis("Mouse Y", mouse.y);
                 break;
-            case "hit" when names.Length == 2 || names.Length == 3 && TryVector(names[2], out _):
+            case "hit" when names.Length == 3 && TryVector(names[2], out Vector3 normal):
+                Contact(words[0], names, normal);
+                break;
+            case "hit" when names.Length == 2:
             case "trigger" when names.Length == 2:
-                Contact(words[0], names);
+                Contact(words[0], names, null);
                 break;
             case "show":
                 Show();
@@ -58,7 +61,7 @@ public class Game
     /// The first active objects with a collider whose names start with the two given. A collision's normal is as seen
     /// from the first: given, or from the second's position towards the first's.
     /// </summary>
-    void Contact(string command, string[] names)
+    void Contact(string command, string[] names, Vector3? normal)
     {
         GameObject a = FindCollider(names[0], null);
         GameObject b = FindCollider(names[1], a);
@@ -67,8 +70,7 @@ public class Game
         } else if (command == "trigger") {
             Engine.Trigger(a, b);
         } else {
-            Engine.Collide(a, b, names.Length == 3 && TryVector(names[2], out Vector3 normal)
-                ? normal : (a.transform.position - b.transform.position).normalized);
+            Engine.Collide(a, b, normal ?? (a.transform.position - b.transform.position).normalized);
         }
     }
 
