@@ -146,9 +146,11 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => (_parent == null ? Vector3.zero : _parent.position) + localPosition;
-            set => localPosition = value - (_parent == null ? Vector3.zero : _parent.position);
+            get => origin + localPosition;
+            set => localPosition = value - origin;
         }
+
+        Vector3 origin => _parent == null ? Vector3.zero : _parent.position;
 
         public int childCount => children.Count;
 
