@@ -161,6 +161,9 @@ public class Instructions : MonoBehaviour
 			// Shows the remaining counts in place, without retyping. The format slots are {0}
 			// smashed, {1} per-cup bonus, {2} all-smashed and {3} clear-level.
 			string text = string.Format(_bonusInfo.text, _bonusInfo.smashed, _bonusInfo.smashedCupBonus, _bonusInfo.allSmashedBonus, _bonusInfo.clearLevelBonus);
+			if (_bonusInfo.extraBalls > 1) {
+				text += "s";
+			}
             ImmediateShow(text);
         } else {
 			_sound.BonusScored();
