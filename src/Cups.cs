@@ -158,7 +158,7 @@ public class Cups : MonoBehaviour
                 UnfixCup(cupBody, contactPoint, scoreModifier);
             } else {
                 cupBody.MoveRotation(Quaternion.Euler(320, rot.y, rot.z));
-                _score.Add((int)(10 * scoreModifier));
+                _score.Add((int)(Score.HitCup1st * scoreModifier));
             }
 
         } else if (rot.x == 320) {  // cup once hit
@@ -166,7 +166,7 @@ public class Cups : MonoBehaviour
                 UnfixCup(cupBody, contactPoint, scoreModifier);
             } else {
                 cupBody.MoveRotation(Quaternion.Euler(290, rot.y, rot.z));
-                _score.Add((int)(20 * scoreModifier));
+                _score.Add((int)(Score.HitCup2nd * scoreModifier));
             }
         } else if (rot.x == 290) {  // cup twice hit
             UnfixCup(cupBody, contactPoint, scoreModifier);
@@ -178,7 +178,7 @@ public class Cups : MonoBehaviour
         cupBody.useGravity = true;
         cupBody.AddExplosionForce(10, contactPoint, 5, 3f);
         cupBody.gameObject.GetComponent<Cup>()._isFalling = true;
-        _score.Add((int)(30 * scoreModifier));
+        _score.Add((int)(Score.UnfixCup * scoreModifier));
     }
 
     public void RemoveCup(GameObject cupGameObj, bool smash) {
@@ -206,7 +206,7 @@ public class Cups : MonoBehaviour
     }
 
     public void PunkHit() {
-        _punkHit = 10;
+        _punkHit = PunkHitDuration;
         _punkHits = 0;
     }
 
