@@ -36,7 +36,7 @@ public class Player : MonoBehaviour
     /// Half-width of the paddle's horizontal travel. It starts at the small-paddle limit to match
     /// the unscaled paddle.
     /// </summary>
-    private float                _paddleMax = 32.25f;
+    private float                _paddleMax = SmallPaddleMax;
     private int                  _attractLevel;
     private bool                 _nextAttractLevel;
     private int                  _attractLevelHitDelay;
@@ -222,10 +222,10 @@ public class Player : MonoBehaviour
             if (_nextAttractLevel) {
                 // Demo levels cycle 6, 7, 8, then back to 6. Any other value, including the
                 // initial 0, restarts at 6.
-                if (_attractLevel >= 6 && _attractLevel < 8) {
+                if (_attractLevel >= Cups.FirstAttractLevel && _attractLevel < Cups.LastAttractLevel) {
                     _attractLevel++;
                 } else {
-                    _attractLevel = 6;
+                    _attractLevel = Cups.FirstAttractLevel;
                 }
                 _cups.Init(_attractLevel);
                 _nextAttractLevel = false;
