@@ -142,14 +142,14 @@ public class Instructions : MonoBehaviour
             _bonusIncrement = 10;
 		} else if (_bonusInfo.allSmashedBonus > 0) {
             // The scoring sound restarts at the starting value of each bonus, 5000 or 2500.
-            if (_bonusInfo.allSmashedBonus == 5000) {
+            if (_bonusInfo.allSmashedBonus == Score.AllSmashedBonus) {
                 _sound.BonusScoring(true);
             }
             _bonusIncrement = 25;
             _nextBonusAmount = _bonusIncrement;
 			_bonusInfo.allSmashedBonus -= _bonusIncrement;
 		} else if (_bonusInfo.clearLevelBonus > 0) {
-            if (_bonusInfo.clearLevelBonus == 2500) {
+            if (_bonusInfo.clearLevelBonus == Score.ClearLevelBonus) {
                 _sound.BonusScoring(true);
             }
             _bonusIncrement = 25;
