@@ -108,10 +108,10 @@ public class Ball : MonoBehaviour
         _lastCollisionName = colName;
         _lastCollisionTime = Time.time;
 
-        var normal = collision.GetContact(0);
+        var contact = collision.GetContact(0);
         // Reflects the stored _velocity and not _body.velocity, because the physics solver may
         // already have changed the latter for this contact.
-        _body.velocity = FixShallowAngles(Vector3.Reflect(_velocity, normal.normal));
+        _body.velocity = FixShallowAngles(Vector3.Reflect(_velocity, contact.normal));
 
         if (colName == "Player") {
             _sound.CanHit();
@@ -128,7 +128,7 @@ public class Ball : MonoBehaviour
             Rigidbody body = collision.collider.gameObject.GetComponent<Rigidbody>();
             // Score scales with speed. At MinSpeed the multiplier is 1, and at 30 it is 1.5.
             float scoreModifier = _speed / MinSpeed;
-            _cups.HitCup(body, normal.point, scoreModifier);
+            _cups.HitCup(body, contact.point, scoreModifier);
         }
         else if (colName=="Side Wall" || colName=="Ceiling") {
             _sound.WallBounce();
